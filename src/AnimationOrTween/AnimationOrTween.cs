@@ -1,0 +1,46 @@
+namespace AnimationOrTween
+{
+    public enum Direction
+    {
+        Reverse = -1,
+        Toggle = 0,
+        Forward = 1,
+    }
+
+    public enum DisableCondition
+    {
+        /// <summary>
+        /// The values follow Direction's signs: -1 goes with Reverse and 1 with Forward.
+        /// </summary>
+        DisableAfterReverse = -1,
+        DoNotDisable = 0,
+        DisableAfterForward = 1,
+    }
+
+    public enum EnableCondition
+    {
+        /// <summary>
+        /// Zero is the default, so an unset field leaves the object alone.
+        /// </summary>
+        DoNothing = 0,
+        EnableThenPlay = 1,
+    }
+
+    public enum Trigger
+    {
+        OnClick = 0,
+        OnHover = 1,
+        OnPress = 2,
+        OnHoverTrue = 3,
+        OnHoverFalse = 4,
+        OnPressTrue = 5,
+        OnPressFalse = 6,
+        OnActivate = 7,
+        OnActivateTrue = 8,
+        OnActivateFalse = 9,
+        OnDoubleClick = 10,
+        OnSelect = 11,
+        OnSelectTrue = 12,
+        OnSelectFalse = 13,
+    }
+}
