@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Prime31;
 
 /// <summary>
 /// Player controller: the left half of the screen stretches the feet (scaffold), the right half

@@ -110,7 +110,7 @@ public class EffectManager :Singleton<EffectManager> {
 
     private void ModifyUIByLanguage()
     {
-        if (ApplicationManager.CurrentLanguage != DefineBase.LANGUAGES.JAPANESE)
+        if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
         {
             // Expects children named Start1 to StartN. Each call adds "_en" to the current sprite
             // name.

@@ -2,8 +2,6 @@ using UnityEngine;
 using NGUIForv2;
 using System;
 using System.Collections.Generic;
-using Defines;
-using SpriteExtensions;
 using System.Collections;
 
 // UIを管理するクラス.

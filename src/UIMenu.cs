@@ -2,8 +2,6 @@ using UnityEngine;
 using NGUIForv2;
 using System;
 using System.Collections;
-using Defines;
-using SpriteExtensions;
 // メニュー画面のUI制御.
 public class UIMenu : UIController
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using NGUIForv2;
-using Defines;
-using SharedCommand;
 
 
 /// <summary>

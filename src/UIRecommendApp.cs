@@ -49,7 +49,7 @@ public class UIRecommendApp : UIController
 
 	private void ModifyUIByLanguage()
 	{
-		if(ApplicationManager.CurrentLanguage != ApplicationManager.Language.JP){
+		if(ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN){
 			m_ButtonLabel.transform.localScale = new Vector3(25,25,1);
 		}
 	}

@@ -128,7 +128,7 @@ public class UIResult : UIRetryMenuBase
 	/// </summary>
 	private void ModifyUIByLanguage()
 	{
-		if (ApplicationManager.CurrentLanguage != ApplicationManager.Language.JP) {
+		if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN) {
 			m_EarthRegenerationTitle.gameObject.transform.localPosition = new Vector3(-120,0,0);
 			var common_scale = new Vector3(30,30,1);
 			m_RetryButtonLabel.transform.localScale = common_scale;
@@ -178,7 +178,7 @@ public class UIResult : UIRetryMenuBase
 		}
 
 		if (m_HasHitAMark) {
-			if(ApplicationManager.CurrentLanguage != ApplicationManager.Language.JP){
+			if(ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN){
 				// 文字を表示
 				m_NewRecord_en.gameObject.SetActive(true);
 				m_NewRecord_en.gameObject.GetComponent<Animation>().Stop();

@@ -158,7 +158,7 @@ public class UIRobby : UIController
         // normal level-up effect; non-Japanese languages use the En prefabs.
         if ( lv == CharacterModel.MAX_LEVEL)
         {
-            if (ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE)
+            if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
             {
                 m_Effect = NGUITools.AddChild(this.gameObject, m_LvMaxEffectEn_Prefab);
             }
@@ -170,7 +170,7 @@ public class UIRobby : UIController
         }
         else if (lv == 1)
         {
-            if (ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE)
+            if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
             {
                 m_Effect = NGUITools.AddChild(this.gameObject, m_UnlockEffectEn_Prefab);
             }
@@ -182,7 +182,7 @@ public class UIRobby : UIController
         }
         else
         {
-            if (ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE)
+            if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
             {
                 m_Effect = NGUITools.AddChild(this.gameObject, m_LvUpEffectEn_Prefab);
             }

@@ -49,7 +49,7 @@ public class UISound : UIController
 
     private void ModifyUIByLanguage()
     {
-        if (ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE)
+        if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
         {
             m_SESwitchTitleLabel.text = "SFX";
         }

@@ -39,8 +39,8 @@ public class UITutorial : UIController
 
     private void ModifyUIByLanguage(int index)
     {
-        if ((ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE) &&
-            (ApplicationManager.CurrentLanguage != ApplicationManager.LangType.JAPANESE))
+        if ((ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN) &&
+            (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN))
         {
             // Non-Japanese panels use sprites like "bg_howto_en_02" for index 2, resized to that
             // sprite's atlas size; m_Panels needs MAX_PANEL_NUM entries.

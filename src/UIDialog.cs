@@ -1,0 +1,6 @@
+/// <summary>
+/// Dialog screen; everything comes from UIController.
+/// </summary>
+public class UIDialog : UIController
+{
+}
