@@ -14,6 +14,12 @@ public class GameUIManager : Singleton<GameUIManager>
     [SerializeField]
     private GameObject[] m_BoostIcons;
 
+    /// <summary>The HUD is shown only during a run.</summary>
+    private void Start()
+    {
+        gameObject.SetActive(App.State.CurrentStateNo == ApplicationManager.STATE.GAME);
+    }
+
     public void SetDistance(float distance)
     {
         m_DistanceLabel.text = ((int)distance).ToString() + "m";

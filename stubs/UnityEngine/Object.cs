@@ -113,6 +113,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitFields(c);
             Attach(c);
             Host.Awaken(this);
             return c;
@@ -301,6 +302,24 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>As the serializer does: a serialized field of a [Serializable] class or an array is
+        /// never null.</summary>
+        internal static void InitFields(object target)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                var type = f.FieldType;
+                if (f.GetValue(target) != null) { continue; }
+                if (type.IsArray) { f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0)); }
+                else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly)
+                {
+                    var value = Activator.CreateInstance(type, true);
+                    InitFields(value);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (var f in SerializedFields(from.GetType())) { f.SetValue(to, CopyValue(f.GetValue(from), map)); }
@@ -323,7 +342,7 @@ namespace UnityEngine
                     return newList;
             }
             var type = value.GetType();
-            if (type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false)) { return value; }
+            if (type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == typeof(object).Assembly) { return value; }
             var copy = Activator.CreateInstance(type, true);
             CopyFields(value, copy, map);
             return copy;
