@@ -202,7 +202,7 @@ namespace UnityEngine
         }
 
         /// <summary>One fixed step: gravity and velocity for each body, then its non-trigger colliders
-        /// come to rest on top of the static box colliders they sank into.</summary>
+        /// come to rest on top of the static box colliders they came down on or sank less than a unit into.</summary>
         internal static void Step(float dt)
         {
             var statics = Colliders().OfType<BoxCollider2D>().Where(c => !c.isTrigger && c.GetComponentInParentBody() == null).ToArray();
@@ -223,7 +223,7 @@ namespace UnityEngine
                     {
                         var g = s.Bounds;
                         bool over = b.z > g.x && b.x < g.z;
-                        if (over && b.y < g.w && before[i] >= g.w - 0.05f) { push = Math.Max(push, g.w - b.y); }
+                        if (over && b.y < g.w && (before[i] >= g.w - 0.05f || g.w - b.y < 1f)) { push = Math.Max(push, g.w - b.y); }
                     }
                 }
                 if (push > 0)
