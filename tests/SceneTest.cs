@@ -30,5 +30,5 @@ public abstract class SceneTest : IDisposable
         Assert.True(Host.Until(() => Scene.CurrentState == state, seconds), "state " + Scene.CurrentState + " instead of " + state);
     }
 
-    protected static void NoErrors() { Assert.Empty(Host.Errors); }
+    protected static void NoErrors() { Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors)); }
 }
