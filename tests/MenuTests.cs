@@ -37,11 +37,11 @@ public class MenuTests : SceneTest
 
     void Drag(float from, float to)
     {
-        Host.SetMouse(true, new Vector3(from, 400));
+        Host.SetMouse(true, new Vector3(from, 400, 0));
         Host.Frames(2);
-        Host.SetMouse(true, new Vector3(to, 400));
+        Host.SetMouse(true, new Vector3(to, 400, 0));
         Host.Frames(2);
-        Host.SetMouse(false, new Vector3(to, 400));
+        Host.SetMouse(false, new Vector3(to, 400, 0));
         Host.Seconds(2);
     }
 

@@ -43,7 +43,7 @@ public class ShareSoundTests : SceneTest
 
         Click(SNS + "Grid/Button GooglePlus");
         Assert.Equal(1, Native.SignInRequested);
-        Assert.Empty(Native.Posts.Where(p => p.Service == "googleplus"));
+        Assert.DoesNotContain(Native.Posts, p => p.Service == "googleplus");
         Find(SNS.TrimEnd('/')).SendMessage("OnSuccessSigninGooglePlus");
         Assert.True(Find("Panel GooglePlus").activeSelf);
         Click("Panel GooglePlus/Button Share");

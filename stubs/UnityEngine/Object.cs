@@ -71,7 +71,6 @@ namespace UnityEngine
         readonly Transform m_Transform;
         public int layer;
         public bool isStatic;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
@@ -162,7 +161,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
@@ -199,11 +197,6 @@ namespace UnityEngine
             Host.s_Coroutines.Add(co);
             co.Step();
             return co;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Host.s_Coroutines.Where(c => c.m_Owner == this)) { co.m_Done = true; }
         }
     }
 
@@ -270,7 +263,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { layer = source.layer, isStatic = source.isStatic, tag = source.tag };
+            var go = new GameObject(source.name) { layer = source.layer, isStatic = source.isStatic };
             go.m_Active = source.m_Active;
             map[source] = go;
             map[source.transform] = go.transform;
@@ -296,7 +289,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) { continue; }
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) { continue; }
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) { yield return f; }
                 }
             }

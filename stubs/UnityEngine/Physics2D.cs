@@ -243,7 +243,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        internal static void Reset() { }
     }
 }

@@ -53,7 +53,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButton(int button) { return button == 0 && s_Mouse; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Mouse && !s_MousePrev; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && !s_Mouse && s_MousePrev; }
         public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
         internal static void EndFrame() { s_KeysDown.Clear(); s_MousePrev = s_Mouse; }
         internal static void Reset() { s_Touches = new Touch[0]; s_Mouse = s_MousePrev = false; s_KeysDown.Clear(); mousePosition = Vector3.zero; }
@@ -111,7 +110,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { s_Values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { return s_Values.TryGetValue(key, out var v) ? (string)v : defaultValue; }
         public static void SetString(string key, string value) { s_Values[key] = value; }
-        public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
         public static void DeleteAll() { s_Values.Clear(); }
         public static void Save() { }
     }
@@ -280,7 +278,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; } = true;
-        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
 

@@ -73,8 +73,6 @@ namespace UnityEngine
             if (value != null) { value.m_Children.Add(this); }
         }
 
-        public Transform GetChild(int index) { return m_Children[index]; }
-
         /// <summary>Finds a descendant by names down the path ("a/b/c"); null when absent.</summary>
         public Transform FindChild(string path)
         {
@@ -86,8 +84,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public Transform Find(string path) { return FindChild(path); }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
     }
