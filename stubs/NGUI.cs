@@ -135,10 +135,7 @@ public class UIDraggablePanel : MonoBehaviour
     }
 }
 
-public class UIDragPanelContents : MonoBehaviour
-{
-    public UIDraggablePanel draggablePanel;
-}
+public class UIDragPanelContents : MonoBehaviour { }
 
 public class UIGrid : MonoBehaviour
 {
@@ -172,11 +169,6 @@ public class UIGrid : MonoBehaviour
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
-    public string text
-    {
-        get { return label != null ? label.text : ""; }
-        set { if (label != null) { label.text = value; } }
-    }
 }
 
 public class UIButtonMessage : MonoBehaviour
@@ -206,20 +198,11 @@ public abstract class UITweener : MonoBehaviour
     float m_Factor;
     int m_Direction = 1;
 
-    public float factor { get { return m_Factor; } }
-
     /// <summary>Runs toward the end, or back toward the start when not forward.</summary>
     public void Play(bool forward)
     {
         m_Direction = forward ? 1 : -1;
         enabled = true;
-    }
-
-    /// <summary>Back to the start of the current direction.</summary>
-    public void Reset()
-    {
-        m_Factor = m_Direction > 0 ? 0f : 1f;
-        Sample(m_Factor);
     }
 
     protected void Restart()
