@@ -51,6 +51,7 @@ public class RunTests : SceneTest
         Assert.Contains("sound:COIN5", Host.Played);
         Assert.InRange(Object.FindObjectOfType<FlowerManager>().transform.childCount, 6, 8);
         Assert.Equal(Runner.CurrentDistance + 5, Object.FindObjectOfType<CameraMove>().transform.position.x, 2);
+        Assert.True(Object.FindObjectOfType<BackgroundRepeat>().m_cacheTranses[0].position.x < -3);
         Assert.True(Host.Until(() => Scene.CurrentState == ApplicationManager.STATE.RESULT, 40));
         Assert.False(Find("Panel HUD").activeSelf);
         Assert.Contains("Sprite:Corpse", Host.Played);
@@ -68,6 +69,7 @@ public class RunTests : SceneTest
         Assert.Equal(1, GameScene.Get<int>(Runner, "m_JumpCount"));
         Host.Seconds(0.3f);
         Assert.False(Runner.IsGround());
+        Assert.True(Object.FindObjectOfType<CameraMove>().MainCamera.ZoomFactor < 1f);
         Touch(600, TouchPhase.Stationary);
         Assert.Equal(0.5f, Runner.m_RigidBody.gravityScale);
         Touch(600, TouchPhase.Began);
