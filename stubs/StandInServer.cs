@@ -180,7 +180,7 @@ public sealed class StandInServer : IDisposable
     }
 
     /// <summary>A valid minimal PNG: 8-bit RGBA, all pixels zero (transparent).</summary>
-    public static byte[] BlankPng(int width, int height)
+    static byte[] BlankPng(int width, int height)
     {
         var raw = new byte[(long)height * (1 + width * 4)];
         byte[] idat;

@@ -205,7 +205,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             try
             {
                 var request = form == null ? new HttpRequestMessage(HttpMethod.Get, url)
@@ -222,10 +221,8 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
         public bool isDone { get { return true; } }
         public string error { get; }
-        public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
 
         /// <summary>Sized from a PNG header; data that is not an image gives the 8x8 texture.</summary>
