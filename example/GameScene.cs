@@ -12,7 +12,8 @@ public sealed class GameScene : IDisposable
     public UIManager UI;
     public ApplicationManager State;
     public GameController Game;
-    public GameObject Ground;
+    /// <summary>The ground of the run's course.</summary>
+    public GameObject Ground { get { return Get<GameObject>(Generator.I, "m_Course").transform.FindChild("Ground").gameObject; } }
     GameObject m_Atlas, m_UICamera;
     UIAtlas m_AtlasComponent;
     Collider2D[] m_Touching = new Collider2D[0];
@@ -521,16 +522,18 @@ public sealed class GameScene : IDisposable
             sprite.SetSprite("start" + i);
         }
 
-        Add<Generator>("Generator", null).levelSetList = (LevelSetList)Resources.Load("Data/LevelSetList", typeof(LevelSetList));
+        var generator = Add<Generator>("Generator", null);
+        generator.levelSetList = (LevelSetList)Resources.Load("Data/LevelSetList", typeof(LevelSetList));
         var flower = Host.Prefab("Flower");
         Add<tk2dSprite>("Sprite", flower);
         Host.Set(Add<FlowerManager>("FlowerManager", null), "m_FlowerPrefab", flower);
 
-        var course = Go("Course", null);
-        Ground = Go("Ground", course);
-        Ground.layer = LayerMask.NameToLayer("Ground");
-        Ground.AddComponent<BaseGround>();
-        var box = Ground.AddComponent<BoxCollider2D>();
+        var course = Host.Prefab("Course");
+        Host.Set(generator, "m_CoursePrefab", course);
+        var ground = Go("Ground", course);
+        ground.layer = LayerMask.NameToLayer("Ground");
+        ground.AddComponent<BaseGround>();
+        var box = ground.AddComponent<BoxCollider2D>();
         box.size = new Vector2(5050, 1);
         box.center = new Vector2(2475, -0.5f);
         Item("Coin5", course, 30);

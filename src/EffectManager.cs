@@ -112,14 +112,13 @@ public class EffectManager :Singleton<EffectManager> {
     {
         if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
         {
-            // Expects children named Start1 to StartN. Each call adds "_en" to the current sprite
-            // name.
+            // Expects children named Start1 to StartN. Each call shows the sprite's "_en" version.
             for (int i = 1; i <= StartEffect.transform.childCount; i++)
             {
                 var go = StartEffect.transform.FindChild("Start" + i.ToString()).gameObject;
                 var sprite = go.GetComponent<tk2dSprite>();
                 Debug.Log("sprite : " + sprite.CurrentSprite.name);
-                sprite.SetSprite(sprite.CurrentSprite.name + "_en");
+                sprite.SetSprite(sprite.CurrentSprite.name.Replace("_en", "") + "_en");
             }
         }
     }

@@ -13,4 +13,10 @@ public class FlowerManager : Singleton<FlowerManager>
         var flower = Instantiate(m_FlowerPrefab, point, Quaternion.identity) as GameObject;
         flower.transform.parent = transform;
     }
+
+    /// <summary>The last run's flowers go.</summary>
+    public void Reset()
+    {
+        foreach (Transform flower in transform) { Destroy(flower.gameObject); }
+    }
 }

@@ -51,6 +51,8 @@ public class GameController : GameControllerBase
         Singleton<BackgroundManager>.I.Reset();
         Singleton<CameraMove>.I.Reset();
         Singleton<EffectManager>.I.Reset();
+        Generator.I.Reset();
+        Singleton<FlowerManager>.I.Reset();
 
         GameUIManager.I.gameObject.SetActive(true);
         GameUIManager.I.SetDistance(0);

@@ -213,4 +213,33 @@ public class RunTests : SceneTest
         Host.Frames(1);
         Assert.Equal(new Vector3(1, 2, 0), tutorial.transform.localPosition);
     }
+
+    [Fact]
+    public void ASecondRunByRetryStartsOnAFreshCourse()
+    {
+        Run();
+        for (int run = 1; run <= 2; run++)
+        {
+            if (run == 2)
+            {
+                Host.Seconds(3.1f);
+                Click("Panel Result/Button Retry");
+                Reach(ApplicationManager.STATE.GAME);
+                Assert.True(Host.Until(() => Runner.enabled, 5));
+            }
+            Host.Played.Clear();
+            Assert.Equal(0, Object.FindObjectOfType<FlowerManager>().transform.childCount);
+            Assert.Equal(new[] { "start1_en", "start2_en" }, Object.FindObjectOfType<EffectManager>().StartEffect.GetComponentsInChildren<tk2dSprite>(true).Select(s => s.CurrentSprite.name));
+            Assert.True(Host.Until(() => Runner.CurrentDistance > 50, 5));
+            float stamina = Stamina;
+            Assert.Equal("5", Text("Panel HUD/Label Coin"));
+            Assert.True(Host.Until(() => Runner.CurrentDistance > 65, 1));
+            Assert.True(Stamina > stamina);
+            Assert.True(Host.Until(() => Runner.transform.FindChild("Ball").gameObject.layer == LayerMask.NameToLayer("PlayerBoost"), 15), "no boost in run " + run);
+            Assert.Contains("Boost Effect:Boost", Host.Played);
+            Assert.True(Host.Until(() => Host.Played.Contains("Worm:Attack"), 40), "no bite in run " + run);
+            Reach(ApplicationManager.STATE.RESULT, 40);
+        }
+        NoErrors();
+    }
 }
