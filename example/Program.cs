@@ -48,7 +48,7 @@ public static class Program
                 Host.Frames(1);
             }
             Show("Stretched, height", scene.Game.CurrentCharacter.transform.position.y.ToString("F1"));
-            Host.SetTouches(new Touch(new Vector2(100, 500), TouchPhase.Canceled));
+            Host.SetTouches(new Touch(new Vector2(100, 500), TouchPhase.Ended));
             Host.Frames(1);
             Host.SetTouches();
             Host.Seconds(3);

@@ -294,8 +294,8 @@ public class Character : MonoBehaviour
             }
         }
 
-        // Only Canceled starts the fold; a normal Ended release does not.
-        if (m_LeftInput == TouchPhase.Canceled)   //離した時
+        // Letting go after a stretch (Ended) starts the fold once.
+        if (m_LeftInput == TouchPhase.Ended && m_IsExtend)   //離した時
         {
             // Skips the fold when the feet are already fully folded (local y of 0).
             if (m_ScaffoledTrans.localPosition.y != 0)   //地形がフォールド状態じゃないとき

@@ -25,6 +25,7 @@ public class GameController : GameControllerBase
 
     public CharacterModel[] CharacterModels;
     public Character CurrentCharacter;
+    private float m_TimeScaleBeforePause = 1;
 
     private void Awake()
     {
@@ -38,6 +39,7 @@ public class GameController : GameControllerBase
             && !App.UI.PauseMenu.gameObject.activeSelf)
         {
             App.UI.PauseMenu.Open();
+            m_TimeScaleBeforePause = Time.timeScale;
             Time.timeScale = 0;
         }
     }
@@ -147,9 +149,10 @@ public class GameController : GameControllerBase
         }
     }
 
+    /// <summary>Time goes on as it did when the pause menu opened (a tutorial panel keeps it stopped).</summary>
     private void OnRequestClosePauseMenu()
     {
-        Time.timeScale = 1;
+        Time.timeScale = m_TimeScaleBeforePause;
     }
 
     private void OnRequestCreateRankingData()

@@ -148,6 +148,21 @@ public class PauseTutorialTests : SceneTest
     }
 
     [Fact]
+    public void ClosingThePauseMenuOverATutorialPanelKeepsTimeStopped()
+    {
+        Run(tutorialDone: false);
+        Host.Seconds(0.3f);
+        Escape();
+        Click(Pause + "Panel Front/Button Close");
+        float x = Scene.Game.CurrentCharacter.CurrentDistance;
+        Host.Seconds(0.5f);
+        Assert.Equal((0f, x), (Time.timeScale, Scene.Game.CurrentCharacter.CurrentDistance));
+        Click("Panel Tutorial Portrait/Button Close");
+        Host.Seconds(0.5f);
+        Assert.True(Scene.Game.CurrentCharacter.CurrentDistance > x + 10);
+    }
+
+    [Fact]
     public void JapaneseTutorialPanelsKeepTheirSprites()
     {
         Start(language: SystemLanguage.Japanese);

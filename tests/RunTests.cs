@@ -89,7 +89,7 @@ public class RunTests : SceneTest
     }
 
     [Fact]
-    public void LeftTouchesStretchTheFeetWithinTheLimitAndCancelFoldsThem()
+    public void LeftTouchesStretchTheFeetWithinTheLimitAndLettingGoFoldsThem()
     {
         Run();
         for (int i = 0; i < 60; i++)
@@ -102,13 +102,11 @@ public class RunTests : SceneTest
         Assert.Equal(0f, Scaffold.position.y, 1);
         Assert.True(Runner.feet.All(f => f.gameObject.activeSelf && f.dimensions.y > 150));
         Touch(100, TouchPhase.Ended);
-        Assert.Equal(-Runner.MaxExtension, Scaffold.localPosition.y, 3);
-        Touch(100, TouchPhase.Canceled);
         Host.Seconds(0.2f);
         Assert.Equal(0f, Scaffold.localPosition.y);
         Assert.True(Runner.feet.All(f => f.dimensions.y == Runner.MinimumFootLength));
         Assert.True(Host.Until(() => Runner.IsGround(), 5));
-        Assert.Contains("sound:FOLD", Host.Played);
+        Assert.Single(Host.Played, "sound:FOLD");
     }
 
     [Fact]
