@@ -14,12 +14,28 @@ public class RankingController : MonoBehaviour
 
     public void sendData()
     {
+        if (IsOffline()) { return; }
         StartCoroutine(Send());
     }
 
     public void getData()
     {
+        if (IsOffline())
+        {
+            App.UI.Ranking.IsNecessaryFetchScore = true;
+            return;
+        }
         StartCoroutine(Fetch());
+    }
+
+    /// <summary>Offline, the server is not asked and the player is told why.</summary>
+    private static bool IsOffline()
+    {
+        if (Native.IsConnectedNetwork()) { return false; }
+        Native.ShowMessage(App.UI.GetCommonMessage(Message.Common_msg.RANKING_NETWORK_ERROR_TITLE),
+                           App.UI.GetCommonMessage(Message.Common_msg.RANKING_NETWORK_ERROR_MESSAGE),
+                           App.UI.GetCommonMessage(Message.Common_msg.RANKING_USER_NAME_ERROR_BUTTONCAPTION));
+        return true;
     }
 
     private IEnumerator Send()
@@ -41,9 +57,14 @@ public class RankingController : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error) || json == null)
         {
             Debug.LogWarning("ranking fetch: " + www.error);
+            // The title's ranking page fetches again on its next open.
+            App.UI.Ranking.IsNecessaryFetchScore = true;
             yield break;
         }
         RankingData my = ToRankingData((IDictionary)json["my"]);
+        // The server holds the player's track record.
+        SaveData.SystemSaveData.TrackRecord = (SaveData.TRACK_RECORD)int.Parse(my.track_record);
+        SaveData.Save();
         List<RankingData> weekly = ToList(json["weekly"]);
         List<RankingData> top100 = ToList(json["top100"]);
         List<RankingData> around = ToList(json["around"]);

@@ -22,15 +22,17 @@ public class UIRankingPanel : MonoBehaviour
 	[SerializeField]private Color    m_SecondRankColor = new Color(82f,193f,255f);
 	[SerializeField]private UISprite[] m_TrackRecords = new UISprite[MAX_TRACK_RECORD_NUM];
 	private	UIDragPanelContents m_DragPanelContents;
+	private Color m_BackgroundColor;
 
 	void Awake()
 	{
 		m_DragPanelContents = gameObject.GetComponent<UIDragPanelContents>();
+		m_BackgroundColor = m_Background.color;
 	}
 
 	/// <summary>
-	/// Resets every child of the rank parent first, so a row reused for a different rank never
-	/// keeps an old rank display.
+	/// Resets every child of the rank parent first, and ranks other than 1 and 2 get the row's own
+	/// background colour back, so a row reused for a different rank never keeps an old rank display.
 	/// </summary>
 	public void SetRankScore(int rank, string name, string score, SaveData.TRACK_RECORD track_record = SaveData.TRACK_RECORD.NONE,  bool mine = false)
 	{
@@ -49,6 +51,7 @@ public class UIRankingPanel : MonoBehaviour
 			default:
 				NGUITools.SetActive(m_RankLabel.gameObject, true);
 				m_RankLabel.text = rank + App.UI.GetCommonMessage(Message.Common_msg.RANKING_RANK);
+				m_Background.color = m_BackgroundColor;
 				break;
 		}
 		if(mine){

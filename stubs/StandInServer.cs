@@ -92,10 +92,6 @@ public sealed class StandInServer : IDisposable
             if (AdsFail) { Send(ctx, 500, "text/plain", new byte[0]); return; }
             lock (m_Lock) { Json(ctx, 200, new { ads = m_Ads.Select((a, i) => new { title = a.Title, url = a.Url, icon = Url + "icons/" + i + ".png" }).ToList() }); }
         }
-        else if (get && (path == "/ads/create" || path == "/ads/pickuplist"))
-        {
-            Send(ctx, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes("<html><body><p>Stand-in " + path + "</p></body></html>"));
-        }
         else if (get && path.StartsWith("/icons/") && path.EndsWith(".png") && int.TryParse(path.Substring(7, path.Length - 11), out int index))
         {
             (string, string, int Width, int Height) ad;

@@ -134,4 +134,49 @@ public class RankingTests : SceneTest
         Reach(ApplicationManager.STATE.MENU);
         Assert.False(Find("Panel Ranking Old").activeSelf);
     }
+
+    [Fact]
+    public void OfflineTheServerIsNotAskedAndAFailedFetchIsTriedAgainOnTheNextOpen()
+    {
+        Start();
+        Scene.Server.Post("p1", 900, 0, DateTime.Now);
+        Host.Frames(2);
+        Native.NetworkConnected = false;
+        Type("abc123");
+        var common = new[] { Message.Common_msg.RANKING_NETWORK_ERROR_TITLE, Message.Common_msg.RANKING_NETWORK_ERROR_MESSAGE, Message.Common_msg.RANKING_USER_NAME_ERROR_BUTTONCAPTION }.Select(Scene.UI.GetCommonMessage).ToArray();
+        Assert.Equal((common[0], common[1], common[2]), Native.Shown.Last());
+        Assert.DoesNotContain(Scene.Server.Requests, r => r.Contains("/ranking/"));
+        Native.NetworkConnected = true;
+        Property.ApiUrl = Scene.Server.Url + "down/";
+        for (int open = 0; open < 2; open++)
+        {
+            App.State.Change(ApplicationManager.STATE.ROBBY);
+            Reach(ApplicationManager.STATE.ROBBY);
+            App.State.Change(ApplicationManager.STATE.MENU);
+            Reach(ApplicationManager.STATE.MENU);
+            Host.Frames(2);
+            Property.ApiUrl = Scene.Server.Url;
+        }
+        Assert.Contains("GET /down/ranking/get?name=abc123", Scene.Server.Requests);
+        Assert.Equal("p1", Row(0, "Name"));
+    }
+
+    [Fact]
+    public void TheRankingScreenLightsTheServersTrackRecordAndReusedRowsLoseTheirTint()
+    {
+        Start();
+        SaveData.SystemSaveData.UserName = "abc123";
+        for (int i = 0; i < 8; i++) { Scene.Server.Post("p" + i, 900 - i, 0, DateTime.Now); }
+        Scene.Server.Post("abc123", 600, 5, DateTime.Now);
+        Click("Panel Title Portrait/PanelGroup/Panel Main/Button Ranking");
+        Reach(ApplicationManager.STATE.RANKING);
+        Host.Frames(3);
+        const string Old = "Panel Ranking Old/";
+        Assert.True(Find(Old + "Panel Middle/Icon/Sprite (rank_05)").activeSelf);
+        SaveData.Load();
+        Assert.Equal(SaveData.TRACK_RECORD.RANK_05, SaveData.SystemSaveData.TrackRecord);
+        Click(Old + "Tab MyRankingButton");
+        Assert.Equal("4.", Text(Old + "DraggablePanel/Grid/Item_00/Rank/Label Rank"));
+        Assert.Equal(Color.white, Find(Old + "DraggablePanel/Grid/Item_00/Sprite Background").GetComponent<UISprite>().color);
+    }
 }
