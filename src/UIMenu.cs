@@ -352,7 +352,11 @@ public class UIMenu : UIController
 				DestroyWebView();
 				App.UI.RecommendApp.Open();
 				App.UI.RecommendApp.SetCloseButtonEvent( gameObject, "OnPushRecommendPanelOK");
+				return;
 			}
+			// The store link opens outside the game; the title answers again.
+			ButtonLock = false;
+			m_DraggablePanel.ScroolLock = false;
 		} );
 
 	}

@@ -122,14 +122,18 @@ public class MenuTests : SceneTest
         GameControllerBase.Market = GameControllerBase.MARKET.AU_ONE;
         Click(Main + "Button Recommend");
         Assert.StartsWith("http://ac.ebis.ne.jp/", Host.OpenedUrls.Last());
+        Drag(500, 200);
+        Assert.Equal(-1280, GroupX, 0);
+        Drag(200, 900);
         GameControllerBase.Market = GameControllerBase.MARKET.GOOGLE;
-        Scene.UI.Menu.ButtonLock = false;
         Click(Main + "Button Recommend");
         Assert.True(Find("Panel RecommendApp").activeSelf);
         Assert.Contains("ads/pickuplist", Banner().Url);
         Click("Panel RecommendApp/Button Close");
         Assert.False(Find("Panel RecommendApp").activeSelf);
         Assert.Contains("ads/create", Banner().Url);
+        Click(Main + "Button GameStart");
+        Reach(ApplicationManager.STATE.ROBBY);
     }
 
     [Fact]
