@@ -233,6 +233,7 @@ public class RunTests : SceneTest
             Assert.Equal("5", Text("Panel HUD/Label Coin"));
             Assert.True(Host.Until(() => Runner.CurrentDistance > 65, 1));
             Assert.True(Stamina > stamina);
+            Assert.True(Host.Until(() => Find("Panel HUD/Boost Icon1").activeSelf, 15), "no boost icons in run " + run);
             Assert.True(Host.Until(() => Runner.transform.FindChild("Ball").gameObject.layer == LayerMask.NameToLayer("PlayerBoost"), 15), "no boost in run " + run);
             Assert.Contains("Boost Effect:Boost", Host.Played);
             Assert.True(Host.Until(() => Host.Played.Contains("Worm:Attack"), 40), "no bite in run " + run);
