@@ -20,11 +20,7 @@ public class RankingController : MonoBehaviour
 
     public void getData()
     {
-        if (IsOffline())
-        {
-            App.UI.Ranking.IsNecessaryFetchScore = true;
-            return;
-        }
+        if (IsOffline()) { return; }
         StartCoroutine(Fetch());
     }
 
