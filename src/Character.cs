@@ -144,7 +144,7 @@ public class Character : MonoBehaviour
         MoveByPushUpdate();
         // Input is read in Update but used here, then reset only when a touch was seen. A Began
         // phase therefore stays visible to later FixedUpdates until a frame with a touch clears
-        // it.
+        // it. The left hand is cleared to Canceled (no new touch), so only a real lift folds.
         ClearInput(m_IsInput);
     }
 
@@ -186,7 +186,7 @@ public class Character : MonoBehaviour
         if (input)
         {
             m_RightInput = TouchPhase.Ended;
-            m_LeftInput = TouchPhase.Ended;
+            m_LeftInput = TouchPhase.Canceled;
         }
     }
 
@@ -285,7 +285,7 @@ public class Character : MonoBehaviour
             }
         }
 
-        if (m_LeftInput != TouchPhase.Ended && !m_IsFolding)   //タッチ中
+        if (m_LeftInput != TouchPhase.Ended && m_LeftInput != TouchPhase.Canceled && !m_IsFolding)   //タッチ中
         {
             //足延ばし入力
             if (isGround && !m_IsBoost)    //足付きの場合は延ばす

@@ -95,7 +95,7 @@ public class RunTests : SceneTest
         for (int i = 0; i < 60; i++)
         {
             Host.SetTouches(new Touch(new Vector2(100, 300 + 10 * i), i == 0 ? TouchPhase.Began : TouchPhase.Moved));
-            Host.Frames(1);
+            Host.Frames(1, 1f / 30f);
         }
         Assert.Equal(-Runner.MaxExtension, Scaffold.localPosition.y, 3);
         Assert.Equal(Runner.MaxExtension, Runner.transform.position.y, 0);
