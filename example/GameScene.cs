@@ -106,16 +106,6 @@ public sealed class GameScene : IDisposable
         return button;
     }
 
-    static T Panel<T>(string name, GameObject parent, bool active = false) where T : Component
-    {
-        return Add<T>(name, parent, active);
-    }
-
-    static Animation Animated(GameObject go)
-    {
-        return go.AddComponent<Animation>();
-    }
-
     void Build()
     {
         m_Atlas = Host.Prefab("Atlas");
@@ -139,7 +129,7 @@ public sealed class GameScene : IDisposable
         fade.AddComponent<UIFilledSprite>();
         fade.AddComponent<AnimatedAlpha>().alpha = 0;
         fade.AddComponent<BoxCollider>().enabled = false;
-        Animated(fade);
+        fade.AddComponent<Animation>();
         Host.Set(UI, "m_FadeUI", fade);
         var resultClear = BuildResultClear("Panel ResultClear");
         var gameOver = BuildResultClear("Panel GameOver");
@@ -151,22 +141,22 @@ public sealed class GameScene : IDisposable
         Go("Anchor Top", root);
         var center = Go("Anchor Center", root);
 
-        var alert = Panel<UIAlertName>("Panel AlertName Portrait", center);
+        var alert = Add<UIAlertName>("Panel AlertName Portrait", center, false);
         Button("Button OK", alert.gameObject, alert.gameObject, "Close");
         BuildPauseMenu(center);
         BuildResult(center);
-        var fortune = Panel<UIFortuneTelling>("Panel FortuneTelling Portrait", center);
+        var fortune = Add<UIFortuneTelling>("Panel FortuneTelling Portrait", center, false);
         Button("Button Close", fortune.gameObject, fortune.gameObject, "OnPushClose");
-        var recommend = Panel<UIRecommendApp>("Panel RecommendApp", center);
+        var recommend = Add<UIRecommendApp>("Panel RecommendApp", center, false);
         Host.Set(recommend, "m_CloseButtonMessage", Button("Button Close", recommend.gameObject, recommend.gameObject, "Close"));
         Host.Set(recommend, "m_ButtonLabel", Label("Label", recommend.transform.FindChild("Button Close").gameObject, "Back"));
-        var googlePlus = Panel<UIGooglePlus>("Panel GooglePlus", center);
+        var googlePlus = Add<UIGooglePlus>("Panel GooglePlus", center, false);
         Button("Button Share", googlePlus.gameObject, googlePlus.gameObject, "OnPushShare");
         Button("Button Close", googlePlus.gameObject, googlePlus.gameObject, "Close");
-        var policy = Panel<UIPrivacyPolicy>("Panel PrivacyPolicy", center);
+        var policy = Add<UIPrivacyPolicy>("Panel PrivacyPolicy", center, false);
         Host.Set(policy, "m_CloseButtonMessage", Button("Button Close", policy.gameObject, policy.gameObject, "Close"));
         BuildRobby(center, characters);
-        Panel<UIDialog>("Panel Dialog", center);
+        Add<UIDialog>("Panel Dialog", center, false);
         BuildTitle(center, characters);
         BuildTutorial(center);
         BuildRankingOld(center);
@@ -181,7 +171,7 @@ public sealed class GameScene : IDisposable
         go.layer = LayerMask.NameToLayer("Game");
         var character = go.AddComponent<Character>();
         character.m_RigidBody = go.AddComponent<Rigidbody2D>();
-        Animated(go);
+        go.AddComponent<Animation>();
         character.m_NormalBodyCollider = go.AddComponent<CircleCollider2D>();
         character.m_NormalBodyCollider.center = new Vector2(0, 0.5f);
         character.m_BoostBodyCollider = go.AddComponent<CircleCollider2D>();
@@ -233,13 +223,13 @@ public sealed class GameScene : IDisposable
 
     void BuildPauseMenu(GameObject center)
     {
-        var pause = Panel<UIPauseMenu>("Panel Pause Menu Portrait", center).gameObject;
+        var pause = Add<UIPauseMenu>("Panel Pause Menu Portrait", center, false).gameObject;
         var buttons = Go("Panel Button", pause);
         foreach (var b in new[] { "Button Robby", "Button Retry", "HowTo", "RecommendApplication", "Pricy" }) { Button(b, buttons, null, null); }
         var stageSelect = Go("Panel Button StageSelect", pause);
         foreach (var b in new[] { "Button Title", "Button Retry", "Button StageSelect", "HowTo", "RecommendApplication" }) { Button(b, stageSelect, null, null); }
         Button("Button Close", Go("Panel Front", pause), null, null);
-        var ads = Panel<UIPauseAds>("Panel Ads", pause, true).gameObject;
+        var ads = Add<UIPauseAds>("Panel Ads", pause).gameObject;
         ads.AddComponent<UIPanel>();
         Sprite<UISprite>("Sprite (BackGround)", ads);
         Add<UITexture>("AdSprite", ads);
@@ -251,7 +241,7 @@ public sealed class GameScene : IDisposable
 
     void BuildResult(GameObject center)
     {
-        var result = Panel<UIResult>("Panel Result", center);
+        var result = Add<UIResult>("Panel Result", center, false);
         var go = result.gameObject;
         go.AddComponent<TweenPosition>().enabled = false;
         var withBonus = Go("With Bonus", go);
@@ -260,7 +250,7 @@ public sealed class GameScene : IDisposable
         Host.Set(result, "m_WithBonus.Character", Sprite<UISprite>("Sprite Character", withBonus));
         Host.Set(result, "m_WithBonus.CharacterBonus", Label("Label Bonus", withBonus));
         var total = Label("Label Total", withBonus);
-        Animated(total.gameObject);
+        total.gameObject.AddComponent<Animation>();
         Host.Set(result, "m_WithBonus.TotalHappyPoint", total);
         var noneBonus = Go("None Bonus", go);
         Host.Set(result, "m_NoneBonusObject", noneBonus);
@@ -269,7 +259,7 @@ public sealed class GameScene : IDisposable
         foreach (var f in new[] { "m_NewRecord", "m_NewRecord_en" })
         {
             var badge = Sprite<UISprite>("Sprite " + f, go);
-            Animated(badge.gameObject);
+            badge.gameObject.AddComponent<Animation>();
             Host.Set(result, f, badge);
         }
         Host.Set(result, "m_EarthRegeneration", Label("Label EarthRegeneration", go));
@@ -278,7 +268,7 @@ public sealed class GameScene : IDisposable
         Host.Set(result, "m_RetryButtonLabel", Label("Label", Button("Button Retry", go, go, "OnPushRetry").gameObject, "Retry"));
         Host.Set(result, "m_ToLobbyButtonLabel", Label("Label", Button("Button Robby", go, go, "OnPushReturnRobby").gameObject, "Lobby"));
 
-        var ads = Panel<UIResultAds>("Panel Ads", go, true);
+        var ads = Add<UIResultAds>("Panel Ads", go);
         Sprite<UISprite>("Sprite (BackGround)", ads.gameObject).transform.localScale = new Vector3(600, 120, 1);
         var icon = Host.Prefab("AdsIcon");
         icon.AddComponent<UITexture>();
@@ -292,7 +282,7 @@ public sealed class GameScene : IDisposable
 
     void BuildRobby(GameObject center, CharacterList characters)
     {
-        var robby = Panel<UIRobby>("Panel Robby", center);
+        var robby = Add<UIRobby>("Panel Robby", center, false);
         var go = robby.gameObject;
         Host.Set(robby, "m_CoinLabel", Label("Label Coin", go));
         Host.Set(robby, "m_Character.sprite", Sprite<UISprite>("Sprite Character", go));
@@ -315,7 +305,7 @@ public sealed class GameScene : IDisposable
 
     void BuildTitle(GameObject center, CharacterList characters)
     {
-        var menu = Panel<UIMenu>("Panel Title Portrait", center);
+        var menu = Add<UIMenu>("Panel Title Portrait", center, false);
         var go = menu.gameObject;
         var group = Go("PanelGroup", go);
         var drag = Add<DraggablePanel>("Drag", go);
@@ -334,7 +324,7 @@ public sealed class GameScene : IDisposable
         var sound = BuildSoundPage(group);
         Host.Set(menu, "m_Panels", new[] { sound.transform, main.transform, ranking.transform });
         BuildSNSPage(group);
-        var howTo = Panel<UIHowTo>("Panel HowTo", group);
+        var howTo = Add<UIHowTo>("Panel HowTo", group, false);
         Host.Set(howTo, "m_CloseButtonMessage", Button("Button Close", howTo.gameObject, null, null));
     }
 
@@ -358,7 +348,7 @@ public sealed class GameScene : IDisposable
 
     GameObject BuildRankingPage(GameObject group, CharacterList characters)
     {
-        var ranking = Panel<UIRanking>("Panel Ranking", group, true);
+        var ranking = Add<UIRanking>("Panel Ranking", group);
         var go = ranking.gameObject;
         var list = Go("Ranking List", go);
         var draggable = Add<UIDraggablePanel>("DraggablePanel", list);
@@ -395,7 +385,7 @@ public sealed class GameScene : IDisposable
 
     GameObject BuildSoundPage(GameObject group)
     {
-        var sound = Panel<UISound>("Panel Sound", group, true);
+        var sound = Add<UISound>("Panel Sound", group);
         var go = sound.gameObject;
         foreach (var kind in new[] { "BGM", "SE" })
         {
@@ -412,7 +402,7 @@ public sealed class GameScene : IDisposable
 
     void BuildSNSPage(GameObject group)
     {
-        var sns = Panel<UISNS>("Panel SNS", group);
+        var sns = Add<UISNS>("Panel SNS", group, false);
         var go = sns.gameObject;
         var grid = Add<UIGrid>("Grid", go);
         Host.Set(sns, "m_UIGrid", grid);
@@ -429,7 +419,7 @@ public sealed class GameScene : IDisposable
 
     void BuildTutorial(GameObject center)
     {
-        var tutorial = Panel<UITutorial>("Panel Tutorial Portrait", center);
+        var tutorial = Add<UITutorial>("Panel Tutorial Portrait", center, false);
         tutorial.gameObject.AddComponent<AntiAnchor>();
         Host.Set(tutorial, "m_FromPosition", new Vector3(0, -800, 0));
         Host.Set(tutorial, "m_ToPosition", new Vector3(0, 0, 0));
@@ -440,7 +430,7 @@ public sealed class GameScene : IDisposable
 
     void BuildRankingOld(GameObject center)
     {
-        var old = Panel<UIRankingOld>("Panel Ranking Old", center);
+        var old = Add<UIRankingOld>("Panel Ranking Old", center, false);
         var go = old.gameObject;
         Host.Set(State, "m_RankingScreen", old);
         Host.Set(old, "m_RankingPanel_Prefab", BuildRankingRow());
@@ -505,14 +495,14 @@ public sealed class GameScene : IDisposable
         effects.BoostEffect = Add<tk2dSpriteAnimator>("Boost Effect", effects.gameObject, false);
         effects.BoostFinishEffect = Add<tk2dSpriteAnimator>("Boost Finish Effect", effects.gameObject, false);
         var dead = Go("Dead Effect", effects.gameObject, false);
-        Animated(dead);
+        dead.AddComponent<Animation>();
         var deadEffects = dead.AddComponent<DeadEffects>();
         deadEffects.Mask = Add<tk2dSprite>("Mask", dead);
         deadEffects.Light = Add<tk2dSprite>("Light", dead);
         foreach (var s in new[] { deadEffects.Mask, deadEffects.Light }) { s.gameObject.AddComponent<Renderer>(); }
         effects.DeadEffectObjects = dead;
         effects.StartEffect = Go("Start Effect", effects.gameObject, false);
-        Animated(effects.StartEffect);
+        effects.StartEffect.AddComponent<Animation>();
         var collection = Host.Prefab("Start Sprites").AddComponent<tk2dSpriteCollectionData>();
         collection.spriteDefinitions = new[] { "start1", "start2", "start1_en", "start2_en" }.Select(n => new tk2dSpriteDefinition { name = n }).ToArray();
         for (int i = 1; i <= 2; i++)

@@ -141,27 +141,19 @@ public class UIGrid : MonoBehaviour
 {
     public enum Arrangement { Horizontal, Vertical }
     public Arrangement arrangement;
-    public int maxPerLine;
     public float cellWidth = 200f, cellHeight = 200f;
-    public bool sorted, hideInactive = true;
 
-    /// <summary>Lays the direct children out in cells, a line of maxPerLine (0 = one line) at a time;
-    /// a line runs rightwards when Horizontal, downwards when Vertical.</summary>
+    /// <summary>Lays the active direct children out in one line of cells, rightwards when Horizontal,
+    /// downwards when Vertical.</summary>
     public void Reposition()
     {
-        var children = new List<Transform>();
+        int along = 0;
         foreach (Transform child in transform)
         {
-            if (!hideInactive || child.gameObject.activeSelf) { children.Add(child); }
-        }
-        if (sorted) { children = children.OrderBy(c => c.name, StringComparer.Ordinal).ToList(); }
-        int along = 0, line = 0;
-        foreach (var child in children)
-        {
+            if (!child.gameObject.activeSelf) { continue; }
             bool horizontal = arrangement == Arrangement.Horizontal;
-            int x = horizontal ? along : line, y = horizontal ? line : along;
-            child.localPosition = new Vector3(x * cellWidth, -y * cellHeight, child.localPosition.z);
-            if (++along >= maxPerLine && maxPerLine > 0) { along = 0; ++line; }
+            child.localPosition = new Vector3(horizontal ? along * cellWidth : 0, horizontal ? 0 : -along * cellHeight, child.localPosition.z);
+            along++;
         }
     }
 }
@@ -192,7 +184,6 @@ public abstract class UITweener : MonoBehaviour
     public enum Style { Once, Loop, PingPong }
     public Style style;
     public float duration = 1f;
-    public bool ignoreTimeScale = true;
     public GameObject eventReceiver;
     public string callWhenFinished;
     float m_Factor;
@@ -214,8 +205,7 @@ public abstract class UITweener : MonoBehaviour
 
     void Update()
     {
-        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        m_Factor += (duration > 0f ? dt / duration : 1f) * m_Direction;
+        m_Factor += (duration > 0f ? Time.unscaledDeltaTime / duration : 1f) * m_Direction;
         if (style == Style.Loop)
         {
             m_Factor -= (float)Math.Floor(m_Factor);
