@@ -42,7 +42,7 @@ public class CameraMove : Singleton<CameraMove> {
 		}
 
 		// Zoom
-		float level = Mathf.Clamp(m_CharacterPositionY - MinYPosition, MinYPosition, MaxYPosition);
+		float level = Mathf.Clamp(m_CharacterPositionY, MinYPosition, MaxYPosition);
         MainCamera.ZoomFactor = ZoomMin + (ZoomMax - ZoomMin) * ((level - MinYPosition) / (MaxYPosition - MinYPosition));
 
         // CameraMove

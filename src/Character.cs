@@ -105,7 +105,8 @@ public class Character : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-        if (IsGround())
+        // Before Start (in the editor's scene view) there is no collider to probe with.
+        if (m_BodyCollider != null && IsGround())
         {
             Gizmos.DrawSphere(transform.position, 0.5f);
         }
@@ -338,9 +339,9 @@ public class Character : MonoBehaviour
     //足を延ばす動作
     private void Extend()
     {
-        // Blocks growing only when something is overhead and the stored touch y is positive.
-        // Shrinking is blocked as well in that case.
-        if (IsCeil() && m_InputPosition.y > 0) { return; }
+        // Blocks growing only when something is overhead and the finger moves up; shrinking is
+        // not blocked.
+        if (IsCeil() && m_InputDeltaPosition.y > 0) { return; }
 
         ShowFoot();
         m_IsExtend = true;
@@ -584,6 +585,8 @@ public class Character : MonoBehaviour
         m_NormalBodyCollider.enabled = false;
         m_BodyCollider = m_BoostBodyCollider;
         yield return new WaitForSeconds(BoostDuration);
+        // A runner that died during the boost stays a corpse.
+        if (m_IsDead) { yield break; }
 
         //ノーマルモードにもどる
         m_BoostBodyCollider.enabled = false;

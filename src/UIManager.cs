@@ -289,7 +289,7 @@ public class UIManager : MonoBehaviour
 		if( uiFilledSprite == null ){ return false; }
 
 		// フェードアウト判定.
-		return uiFilledSprite.alpha == 255;
+		return uiFilledSprite.alpha == 1f;
 	}
 
 	//=========================================.
@@ -494,7 +494,7 @@ public class UIManager : MonoBehaviour
 		obj.transform.localPosition = new Vector3(put_center.x, put_center.y, 3.0f);	// カメラより手前に配置
 		UIResultClear uiresult = obj.GetComponent<UIResultClear>();
 		if( uiresult == null ){ return null;}
-		uiresult.SetScoreAndRank(score, rank);
+		uiresult.SetScoreAndRank(score, rank, isHighScore);
 		
 		return uiresult;
 	}
@@ -589,7 +589,8 @@ public class UIManager : MonoBehaviour
         m_SendResponse = new JSONObject(www.text);
 
         if (string.IsNullOrEmpty(www.error) && m_SendResponse != null) {
-            InterstitialStateName = m_SendResponse.GetField("status").str;
+            JSONObject status = m_SendResponse.GetField("status");
+            InterstitialStateName = status != null ? status.str : null;
             if (InterstitialStateName == "ALWAYS") {
                 InterstitialState = INTERSTITIAL_STATE.ALWAYS;
             } else if (InterstitialStateName == "DAY") {

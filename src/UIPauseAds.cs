@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Pause-menu ad strip. It fetches the ad list, shows one ad at a time, and keeps the panel hidden
-/// until the server returns an "ads" array.
+/// until the server returns a non-empty "ads" array.
 /// </summary>
 public class UIPauseAds : MonoBehaviour {
     private static readonly string ICON_PREFIX = "AdsIcon_";
@@ -37,8 +37,8 @@ public class UIPauseAds : MonoBehaviour {
 		m_AdTexture.gameObject.SetActive(false);
 		m_Text.gameObject.SetActive(false);
 		m_Panel = GetComponent<UIPanel>();
-		// The panel stays hidden until an "ads" array arrives. It is hidden again whenever the
-		// request reports an error.
+		// The panel stays hidden until a non-empty "ads" array arrives. It is hidden again whenever
+		// the request reports an error.
 		m_Panel.enabled = false;
         StartCoroutine(requestJSON());
 	}
@@ -51,8 +51,8 @@ public class UIPauseAds : MonoBehaviour {
         if (string.IsNullOrEmpty(www.text) == false)
         {
 			m_requested = true;
-            IDictionary jsonData = (IDictionary)Json.Deserialize(www.text);
-            if (jsonData["ads"] != null)
+            IDictionary jsonData = Json.Deserialize(www.text) as IDictionary;
+            if (jsonData != null && jsonData["ads"] != null && ((IList)jsonData["ads"]).Count > 0)
 
             {
                 m_Panel.enabled = true;
@@ -79,6 +79,7 @@ public class UIPauseAds : MonoBehaviour {
         {
 			m_Panel.enabled = false;
         }
+        www.Dispose();
     }
 
 	private IEnumerator requestImage(int index)
@@ -86,12 +87,14 @@ public class UIPauseAds : MonoBehaviour {
         WWW www = new WWW(AdList[index].icon);
         yield return www;
         Texture2D newTex = www.texture;
-        if (newTex != null)
+        // A download for an ad the player has stepped away from shows nothing.
+        if (newTex != null && index == m_Index)
         {
             // An 8x8 texture is treated as no image, and the widgets keep whatever they showed
             // before.
             if (newTex.width == 8 && newTex.height == 8)
             {
+                www.Dispose();
                 yield break;
             }
 			m_AdTexture.gameObject.SetActive(true);

@@ -54,7 +54,7 @@ public class UIResultAds : MonoBehaviour
 			m_requested = true;
 			
 			var jsonData = Json.Deserialize(www.text) as IDictionary;
-				if(jsonData["ads"] != null) {
+				if(jsonData != null && jsonData["ads"] != null) {
 					int index = 0;
 					IList ads = (IList)jsonData["ads"];
 					// Stops after m_ShowCount ads. The list index matches the icon name suffix
@@ -76,6 +76,7 @@ public class UIResultAds : MonoBehaviour
 		if(!string.IsNullOrEmpty(www.error)){	
 			gameObject.SetActive(false);
 		}
+		www.Dispose();
 	}
 	
 	private IEnumerator requestImage(string iconurl, string title, int index, bool isNew)
@@ -85,6 +86,7 @@ public class UIResultAds : MonoBehaviour
 		Texture2D tex = www.texture;
 		if(tex != null){	
 			if(tex.width == 8 && tex.height == 8){ // white dotで返ってきた時用
+				www.Dispose();
 				yield break;
 			}
 			var button = Instantiate(m_LinkButtonPrefab) as GameObject;

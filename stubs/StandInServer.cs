@@ -24,6 +24,7 @@ public sealed class StandInServer : IDisposable
     public string Url { get; }
     /// <summary>Method, path and query of each request, e.g. "GET /ads/intchk?app=x" (lock it to read while requests run).</summary>
     public readonly List<string> Requests = new List<string>();
+    /// <summary>The /ads/intchk status; null answers an object without one.</summary>
     public volatile string InterstitialStatus = "DISABLE";
     /// <summary>When true, /ads/recommendations answers 500 with an empty body.</summary>
     public volatile bool AdsFail;
@@ -86,7 +87,7 @@ public sealed class StandInServer : IDisposable
         string path = req.Url.AbsolutePath;
         var query = HttpUtility.ParseQueryString(req.Url.Query);
         bool get = req.HttpMethod == "GET";
-        if (get && path == "/ads/intchk") { Json(ctx, 200, new { status = InterstitialStatus }); }
+        if (get && path == "/ads/intchk") { Json(ctx, 200, InterstitialStatus == null ? new { } : (object)new { status = InterstitialStatus }); }
         else if (get && path == "/ads/recommendations")
         {
             if (AdsFail) { Send(ctx, 500, "text/plain", new byte[0]); return; }

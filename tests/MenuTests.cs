@@ -104,6 +104,11 @@ public class MenuTests : SceneTest
         Click("Panel Title Portrait/PanelGroup/Panel HowTo/Button Close");
         Assert.False(Find("Panel Title Portrait/PanelGroup/Panel HowTo").activeSelf);
         Assert.Equal(0f, fade.GetComponent<UIFilledSprite>().alpha);
+        Assert.False(Scene.UI.CheckFadeOut());
+        Scene.UI.DispFade(1f);
+        Host.Frames(1);
+        Assert.True(Scene.UI.CheckFadeOut());
+        Scene.UI.DispFade(0f);
         Click(Main + "Button SNS");
         Assert.True(Find("Panel Title Portrait/PanelGroup/Panel SNS").activeSelf);
         Click(Main + "Button Ranking");

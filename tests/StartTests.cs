@@ -18,6 +18,9 @@ public class StartTests : SceneTest
         Assert.Contains(Scene.Server.Requests, r => r.StartsWith("GET /ads/intchk?app=com.example.runner&window=portrait&market=google"));
         Assert.Equal(UnityEngine.CameraClearFlags.Depth, Scene.UI.UICamera.camera.clearFlags);
         NoErrors();
+
+        Start(null);
+        Assert.Equal(ApplicationManager.STATE.MENU, Scene.CurrentState);
     }
 
     [Fact]
