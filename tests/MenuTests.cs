@@ -108,7 +108,6 @@ public class MenuTests : SceneTest
         Scene.UI.DispFade(1f);
         Host.Frames(1);
         Assert.True(Scene.UI.CheckFadeOut());
-        Scene.UI.DispFade(0f);
         Click(Main + "Button SNS");
         Assert.True(Find("Panel Title Portrait/PanelGroup/Panel SNS").activeSelf);
         Click(Main + "Button Ranking");
