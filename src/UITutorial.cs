@@ -39,12 +39,11 @@ public class UITutorial : UIController
 
     private void ModifyUIByLanguage(int index)
     {
-        if ((ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN) &&
-            (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN))
+        if (ApplicationManager.CurrentLanguage != MessageData.LANGUAGE.JAPAN)
         {
             // Non-Japanese panels use sprites like "bg_howto_en_02" for index 2, resized to that
             // sprite's atlas size; m_Panels needs MAX_PANEL_NUM entries.
-            string spriteName = m_SpriteName + "_en_" + index.ToString("D2"); ;
+            string spriteName = m_SpriteName + "_en_" + index.ToString("D2");
             m_Panels[index].spriteName = spriteName;
 
             UIAtlas.Sprite field_board = m_Panels[index].atlas.GetSprite(spriteName);
